@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -12,44 +14,69 @@ using Xunit;
 
 namespace Tests
 {
-    public class LoginDialogTests
+    // Needs the login server's stand-in behind http_proxy, as the README's test command starts it.
+    public class LoginDialogTests : IDisposable
     {
+        private TAppLogin login = new TAppLogin();
         private readonly List<String> boxes = new List<String>();
+        private UserType user = new UserType();
+        private OEM oem = new OEM();
+        private String username, password;
+        private Control focused;
+
+        public void Dispose()
+        {
+            login.Dispose();
+        }
 
         // Shows the dialog through ShowDialog(ref, ref); each step runs once no message box is open,
-        // and every message box that opens is closed and its caption kept.
-        private DialogResult Drive(TAppLogin login, ref UserType user, ref OEM oem, params Action[] steps)
+        // every message box that opens is closed and its caption kept, and an idle dialog is closed.
+        private DialogResult Drive(params Action[] steps)
         {
             Queue<Action> queue = new Queue<Action>(steps);
             Int32 idle = 0;
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
-            timer.Tick += (s, e) =>
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 })
             {
-                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != login);
-                if (box != null)
+                timer.Tick += (s, e) =>
                 {
-                    boxes.Add(box.Text);
-                    box.Close();
-                }
-                else if (queue.Count > 0)
-                    login.BeginInvoke(queue.Dequeue());
-                else if (++idle == 10)
-                    login.Close();
-            };
-            timer.Start();
-            try
-            {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != login);
+                    if (box != null)
+                    {
+                        boxes.Add(box.Text);
+                        box.Close();
+                    }
+                    else if (queue.Count > 0)
+                        login.BeginInvoke(queue.Dequeue());
+                    else if (++idle == 10)
+                        login.Close();
+                };
+                timer.Start();
                 return login.ShowDialog(ref user, ref oem);
-            }
-            finally
-            {
-                timer.Dispose();
             }
         }
 
-        private static T Find<T>(Form form, String name) where T : Control
+        private T Find<T>(String name) where T : Control
         {
-            return (T)form.Controls.Find(name, true)[0];
+            return (T)login.Controls.Find(name, true)[0];
+        }
+
+        private void Click(String button)
+        {
+            Find<Button>(button).PerformClick();
+        }
+
+        private void Login(String name, String pass)
+        {
+            Find<TextBox>("TextUsername").Text = name;
+            Find<TextBox>("TextPassword").Text = pass;
+            Click("ButtonLogin");
+        }
+
+        private void Keep()
+        {
+            username = Find<TextBox>("TextUsername").Text;
+            password = Find<TextBox>("TextPassword").Text;
+            focused = login.ActiveControl;
         }
 
         [Fact]
@@ -57,90 +84,92 @@ namespace Tests
         {
             String saved = Reg.GetReg("username");
             Reg.SaveReg("username", "tester");
-            try
-            {
-                using (TAppLogin login = new TAppLogin())
-                {
-                    UserType user = new UserType();
-                    OEM oem = new OEM();
-                    String username = null;
-                    Control focused = null;
-                    DialogResult res = Drive(login, ref user, ref oem, () =>
-                    {
-                        username = Find<TextBox>(login, "TextUsername").Text;
-                        focused = login.ActiveControl;
-                        Find<Button>(login, "ButtonTry").PerformClick();
-                    });
-                    Assert.Equal(DialogResult.OK, res);
-                    Assert.Equal("tester", username);
-                    Assert.Same(Find<TextBox>(login, "TextPassword"), focused);
-                    Assert.Equal(new System.Drawing.Size(350, 70), Find<PictureBox>(login, "ImageLogo").Image.Size);
-                }
-            }
-            finally
-            {
-                Reg.SaveReg("username", saved);
-            }
+            login.Dispose();
+            login = new TAppLogin();
+            Reg.SaveReg("username", saved);
+            Drive(Keep, () => Click("ButtonCancel"));
+            Assert.Equal("tester", username);
+            Assert.Same(Find<TextBox>("TextPassword"), focused);
+            Assert.Equal(new Size(350, 70), Find<PictureBox>("ImageLogo").Image.Size);
         }
 
         [Fact]
         public void TrialGivesTrialUserAfterInfoBoxAndNoOemBesideTheTestHost()
         {
-            using (TAppLogin login = new TAppLogin())
-            {
-                UserType user = null;
-                OEM oem = new OEM();
-                DialogResult res = Drive(login, ref user, ref oem, () => Find<Button>(login, "ButtonTry").PerformClick());
-                Assert.Equal(DialogResult.OK, res);
-                Assert.Equal(new[] { "提示" }, boxes);
-                Assert.Equal("免费试用", user.Type);
-                Assert.InRange(user.Expire, DateTime.Now.AddYears(1).AddMinutes(-1), DateTime.Now.AddYears(1));
-                Assert.Null(oem);
-            }
+            Assert.Equal(DialogResult.OK, Drive(() => Click("ButtonTry")));
+            Assert.Equal(new[] { "提示" }, boxes);
+            Assert.Equal("免费试用", user.Type);
+            Assert.InRange(user.Expire, DateTime.Now.AddYears(1).AddMinutes(-1), DateTime.Now.AddYears(1));
+            Assert.Null(oem);
         }
 
         [Fact]
         public void CancelLeavesUserAndOemAsTheyWere()
         {
-            using (TAppLogin login = new TAppLogin())
-            {
-                UserType user = new UserType(), before = user;
-                OEM oem = new OEM(), oemBefore = oem;
-                DialogResult res = Drive(login, ref user, ref oem, () => Find<Button>(login, "ButtonCancel").PerformClick());
-                Assert.Equal(DialogResult.Cancel, res);
-                Assert.Empty(boxes);
-                Assert.Same(before, user);
-                Assert.Same(oemBefore, oem);
-            }
+            UserType userBefore = user;
+            OEM oemBefore = oem;
+            Assert.Equal(DialogResult.Cancel, Drive(() => Click("ButtonCancel")));
+            Assert.Empty(boxes);
+            Assert.Same(userBefore, user);
+            Assert.Same(oemBefore, oem);
         }
 
         [Fact]
         public void LinksOpenTheirUrlInTheBrowser()
         {
-            String dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(dir);
-            String browser = Path.Combine(dir, "browser"), opened = Path.Combine(dir, "opened");
-            File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" >> " + opened + "\n");
+            String browser = Path.GetTempFileName(), opened = browser + ".opened";
+            File.WriteAllText(browser, "echo \"$1\" >> " + opened + "\n");
             Environment.SetEnvironmentVariable("BROWSER", "sh " + browser);
-            using (TAppLogin login = new TAppLogin())
+            MethodInfo clicked = typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance);
+            Drive(() =>
             {
-                UserType user = new UserType();
-                OEM oem = null;
-                MethodInfo click = typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance);
-                Drive(login, ref user, ref oem, () =>
+                foreach (String name in new[] { "LinkLabelRegAccount", "LinkLabelChangePassword" })
                 {
-                    foreach (String name in new[] { "LinkLabelRegAccount", "LinkLabelChangePassword" })
-                    {
-                        LinkLabel link = Find<LinkLabel>(login, name);
-                        click.Invoke(link, new Object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
-                    }
-                    login.Close();
-                });
-            }
+                    LinkLabel link = Find<LinkLabel>(name);
+                    clicked.Invoke(link, new Object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+                }
+                Click("ButtonCancel");
+            });
             for (Int32 i = 0; i < 50 && (!File.Exists(opened) || File.ReadAllLines(opened).Length < 2); i++)
                 Thread.Sleep(200);
             Assert.Equal(new[] { "http://www.quaravel.com/validate/reg.asp?softid=emailqunfa", "http://www.quaravel.com/validate/user.asp" },
                 File.ReadAllLines(opened).OrderBy(l => l));
+        }
+
+        [Fact]
+        public void LoginRefusedByTheServerEmptiesAndFocusesThePassword()
+        {
+            Assert.Equal(DialogResult.Cancel, Drive(() => Login("alice", "secret"), Keep, () => Click("ButtonCancel")));
+            Assert.Equal(new[] { "错误" }, boxes);
+            Assert.Equal(String.Empty, password);
+            Assert.Same(Find<TextBox>("TextPassword"), focused);
+        }
+
+        [Fact]
+        public void EmptyFieldsGiveAnErrorAndFocusTheEmptyBox()
+        {
+            Control usernameFocus = null;
+            Drive(() => Login("", "secret"), () => { usernameFocus = login.ActiveControl; Login("alice", ""); }, Keep, () => Click("ButtonCancel"));
+            Assert.Equal(new[] { "错误", "错误" }, boxes);
+            Assert.Same(Find<TextBox>("TextUsername"), usernameFocus);
+            Assert.Same(Find<TextBox>("TextPassword"), focused);
+        }
+
+        [Fact]
+        public void NoServerAnsweringGivesAnErrorAndKeepsThePassword()
+        {
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
+            try
+            {
+                Assert.Equal(DialogResult.Cancel, Drive(() => Login("alice", "secret"), Keep, () => Click("ButtonCancel")));
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
+            Assert.Equal(new[] { "错误" }, boxes);
+            Assert.Equal("secret", password);
         }
     }
 }
