@@ -14,9 +14,9 @@ namespace MailSend.AppLogin
         public TAppLogin()
         {
             String servertime = NetWork.GetUrlText("http://www.quaravel.com/validate/servertime.asp?" + Time.TimestampStr());
-            if (!CharVal.NullOrEmpty(servertime))
+            DateTime st;
+            if (!CharVal.NullOrEmpty(servertime) && DateTime.TryParse(servertime, out st))
             {
-                DateTime st = Convert.ToDateTime(servertime);
                 Int64 timeDiff = Math.Abs((st - DateTime.Now).Ticks);
                 if (timeDiff / 10000000 >= 60 * 60 * 24)
                 {

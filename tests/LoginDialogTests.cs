@@ -4,7 +4,9 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using MailSend.AppLogin;
@@ -26,11 +28,12 @@ namespace Tests
 
         public void Dispose()
         {
-            login.Dispose();
+            login?.Dispose();
         }
 
-        // Shows the dialog through ShowDialog(ref, ref); each step runs once no message box is open,
-        // every message box that opens is closed and its caption kept, and an idle dialog is closed.
+        // Shows the dialog through ShowDialog(ref, ref), made anew where login is null; each step runs
+        // once no message box is open, every message box that opens is closed and its caption kept,
+        // and an idle dialog is closed.
         private DialogResult Drive(params Action[] steps)
         {
             Queue<Action> queue = new Queue<Action>(steps);
@@ -45,12 +48,15 @@ namespace Tests
                         boxes.Add(box.Text);
                         box.Close();
                     }
+                    else if (login == null)
+                        return;
                     else if (queue.Count > 0)
                         login.BeginInvoke(queue.Dequeue());
                     else if (++idle == 10)
                         login.Close();
                 };
                 timer.Start();
+                login = login ?? new TAppLogin();
                 return login.ShowDialog(ref user, ref oem);
             }
         }
@@ -170,6 +176,42 @@ namespace Tests
             }
             Assert.Equal(new[] { "错误" }, boxes);
             Assert.Equal("secret", password);
+        }
+
+        [Theory]
+        [InlineData("<html>Service Unavailable</html>", new String[0])]
+        [InlineData("2000-01-01 00:00:00", new[] { "提示" })]
+        public void TimeServerAnswerGivesTheTimeBoxOnlyForADistantDateAndTheDialogStillOpens(String answer, String[] timeBoxes)
+        {
+            TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            server.BeginAcceptTcpClient(r =>
+            {
+                using (TcpClient client = server.EndAcceptTcpClient(r))
+                using (NetworkStream stream = client.GetStream())
+                {
+                    StreamReader reader = new StreamReader(stream);
+                    while (!String.IsNullOrEmpty(reader.ReadLine()))
+                    {
+                    }
+                    Byte[] page = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\n\r\n" + answer);
+                    stream.Write(page, 0, page.Length);
+                }
+            }, null);
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port);
+            login.Dispose();
+            login = null;
+            try
+            {
+                Assert.Equal(DialogResult.Cancel, Drive(() => Click("ButtonCancel")));
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+                server.Stop();
+            }
+            Assert.Equal(timeBoxes, boxes);
         }
     }
 }

@@ -21,6 +21,9 @@ namespace MailSend.Other.Func
 
         public static void SetDate(DateTime date)
         {
+            // SetLocalTime is Windows' own: Mono has no such entry point elsewhere, and the clock stays as it is
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                return;
             SystemTime time = new SystemTime
             {
                 Year = (UInt16)date.Year,
