@@ -19,7 +19,7 @@ namespace Tests
     // Needs the login server's stand-in behind http_proxy, as the README's test command starts it.
     public class LoginDialogTests : IDisposable
     {
-        private TAppLogin login = new TAppLogin();
+        private TAppLogin login;
         private readonly List<String> boxes = new List<String>();
         private UserType user = new UserType();
         private OEM oem = new OEM();
@@ -31,9 +31,9 @@ namespace Tests
             login?.Dispose();
         }
 
-        // Shows the dialog through ShowDialog(ref, ref), made anew where login is null; each step runs
-        // once no message box is open, every message box that opens is closed and its caption kept,
-        // and an idle dialog is closed.
+        // Makes the dialog and shows it through ShowDialog(ref, ref); each step runs once no message
+        // box is open, every message box that opens, the constructor's too, is closed and its caption
+        // kept, and an idle dialog is closed.
         private DialogResult Drive(params Action[] steps)
         {
             Queue<Action> queue = new Queue<Action>(steps);
@@ -56,8 +56,23 @@ namespace Tests
                         login.Close();
                 };
                 timer.Start();
-                login = login ?? new TAppLogin();
+                login = new TAppLogin();
                 return login.ShowDialog(ref user, ref oem);
+            }
+        }
+
+        // Drive with the code's server requests sent through the given proxy instead.
+        private DialogResult DriveThrough(String proxyUrl, params Action[] steps)
+        {
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy(proxyUrl);
+            try
+            {
+                return Drive(steps);
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
             }
         }
 
@@ -90,10 +105,14 @@ namespace Tests
         {
             String saved = Reg.GetReg("username");
             Reg.SaveReg("username", "tester");
-            login.Dispose();
-            login = new TAppLogin();
-            Reg.SaveReg("username", saved);
-            Drive(Keep, () => Click("ButtonCancel"));
+            try
+            {
+                Drive(Keep, () => Click("ButtonCancel"));
+            }
+            finally
+            {
+                Reg.SaveReg("username", saved);
+            }
             Assert.Equal("tester", username);
             Assert.Same(Find<TextBox>("TextPassword"), focused);
             Assert.Equal(new Size(350, 70), Find<PictureBox>("ImageLogo").Image.Size);
@@ -164,16 +183,7 @@ namespace Tests
         [Fact]
         public void NoServerAnsweringGivesAnErrorAndKeepsThePassword()
         {
-            IWebProxy proxy = WebRequest.DefaultWebProxy;
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
-            try
-            {
-                Assert.Equal(DialogResult.Cancel, Drive(() => Login("alice", "secret"), Keep, () => Click("ButtonCancel")));
-            }
-            finally
-            {
-                WebRequest.DefaultWebProxy = proxy;
-            }
+            Assert.Equal(DialogResult.Cancel, DriveThrough("http://127.0.0.1:1", () => Login("alice", "secret"), Keep, () => Click("ButtonCancel")));
             Assert.Equal(new[] { "错误" }, boxes);
             Assert.Equal("secret", password);
         }
@@ -198,17 +208,12 @@ namespace Tests
                     stream.Write(page, 0, page.Length);
                 }
             }, null);
-            IWebProxy proxy = WebRequest.DefaultWebProxy;
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port);
-            login.Dispose();
-            login = null;
             try
             {
-                Assert.Equal(DialogResult.Cancel, Drive(() => Click("ButtonCancel")));
+                Assert.Equal(DialogResult.Cancel, DriveThrough("http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port, () => Click("ButtonCancel")));
             }
             finally
             {
-                WebRequest.DefaultWebProxy = proxy;
                 server.Stop();
             }
             Assert.Equal(timeBoxes, boxes);
